@@ -5,7 +5,6 @@ using ElleLia.Core.Animator.Data;
 using ElleLia.Core.Animator.Logic;
 using ElleLia.Core.Architecture.Data;
 using ElleLia.Core.Architecture.Logic;
-using ElleLia.Core.Audio.Data;
 using ElleLia.Core.Audio.Logic;
 using ElleLia.Core.Management.Logic;
 using ElleLia.Core.Save.Logic;
@@ -28,7 +27,6 @@ using ElleLia.Utility;
 using KriptoFX.Blood;
 using UnityEngine;
 using UnityEngine.Rendering.HighDefinition;
-using Logger = ElleLia.Core.ErrorHandling.Logger;
 
 namespace ElleLia.VF.Hunting.Logic
 {

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace ElleLia.Core.Detection.Data
+{
+    public interface IDetectable
+    {
+        Transform DetectableTransform { get; }
+        bool CanBeSelected { get; }
+    }
+}

@@ -1,8 +1,7 @@
-// Stand-in for Unity's High Definition Render Pipeline (UnityEngine.Rendering.HighDefinition): a decal projector with its material.
-namespace UnityEngine.Rendering.HighDefinition
+// Stand-in for Unity's HDRP (UnityEngine.Rendering.HighDefinition): a decal projector.
+namespace UnityEngine.Rendering.HighDefinition;
+
+public class DecalProjector : MonoBehaviour
 {
-    public class DecalProjector : MonoBehaviour
-    {
-        public Material material { get; set; } = new Material();
-    }
+    public Material material { get; set; } = new Material();
 }

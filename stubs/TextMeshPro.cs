@@ -1,10 +1,9 @@
 // Stand-in for TextMeshPro (TMPro): a UI text component.
 using UnityEngine;
 
-namespace TMPro
+namespace TMPro;
+
+public class TextMeshProUGUI : MonoBehaviour
 {
-    public class TextMeshProUGUI : MonoBehaviour
-    {
-        public string text { get; set; }
-    }
+    public string text { get; set; }
 }

@@ -1,12 +1,11 @@
 // Stand-in for Unity's UI package (UnityEngine.UI): images and layout groups as plain components.
-namespace UnityEngine.UI
-{
-    public class Image : MonoBehaviour
-    {
-        public Sprite sprite { get; set; }
-    }
+namespace UnityEngine.UI;
 
-    public class HorizontalLayoutGroup : MonoBehaviour
-    {
-    }
+public class Image : MonoBehaviour
+{
+    public Sprite sprite { get; set; }
+}
+
+public class HorizontalLayoutGroup : MonoBehaviour
+{
 }

@@ -22,7 +22,7 @@ namespace ElleLia.Core.Save.Logic
         {
             if (!p_silent && Values.ContainsKey(p_index))
             {
-                Debug.LogError($"Save register value {p_index} is overwritten");
+                Debug.LogError($"Value {p_index} overwritten");
             }
             Values[p_index] = JsonSerializer.SerializeToElement(p_value);
         }
@@ -35,7 +35,7 @@ namespace ElleLia.Core.Save.Logic
             }
             if (!p_silent)
             {
-                Debug.LogError($"Save register has no value {p_index}");
+                Debug.LogError($"No value {p_index}");
             }
             return default;
         }

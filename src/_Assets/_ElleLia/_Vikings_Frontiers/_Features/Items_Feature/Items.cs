@@ -175,7 +175,7 @@ namespace ElleLia.Helpers
             foreach (var loot in p_loot)
             {
                 var amount = p_randomAmount ? UnityEngine.Random.Range(loot.GetMinLootAmount(), loot.GetMaxLootAmount() + 1) : loot.GetMaxLootAmount();
-                if (UnityEngine.Random.Range(0f, 100f) < p_additionalChance)
+                if (UnityEngine.Random.Range(0, 100) < p_additionalChance)
                 {
                     amount++;
                 }

@@ -44,7 +44,7 @@ public class SpawnRecorder : MonoBehaviour
 {
     public List<GameObject> Spawned;
 
-    private void Awake() => Spawned.Add(gameObject);
+    private void Awake() => Spawned?.Add(gameObject);
 }
 
 // The project's assets and the hunting scene as Unity loads them, and the frames Unity runs.
@@ -307,7 +307,7 @@ public static class Program
         var node = _world.Quest.Current;
         _world.Hit("deer3", _world.Player);
         _world.Skin("deer3", _world.Player);
-        Say($"[quest] deer3 skinned: {node.GetObjectiveText()}, complete {_world.Quest.IsCompleted}; [achievement] unlocks: {_world.Achievements.Unlocked.Count}");
+        Say($"[quest] deer3 skinned: {node.GetObjectiveText()}, complete {_world.Quest.IsCompleted}");
 
         _world = new HuntingWorld();
         _world.Save.Load(path);

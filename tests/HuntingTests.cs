@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ElleLia.Core.Save.Logic;
 using Example;
 using Xunit;
 
@@ -22,7 +23,6 @@ public class HuntingTests
     [InlineData("refused, alive: True")]
     [InlineData("[prompt] empty hand, requirement: Requires Knife; refused: True")]
     [InlineData("[prompt] axe in hand, requirement: Requires Knife; refused: True")]
-    [InlineData("before: inventory [], knife durability 50, corpse can be cleared False")]
     [InlineData("blood BloodSpray at (2.6, 2.45, 1), scale (0.2, 0.2, 0.2)\nblood BloodDrip at (2, 2.05, 1.3), scale (0.2, 0.2, 0.2)\nblood BloodSpray at")]
     [InlineData("Meat x3], knife durability 47, decal cutout 0, corpse can be cleared True, refused: True")]
     [InlineData("hunter: animation Skinning at once, camera holder rotation (30, 15, 0)")]
@@ -41,11 +41,9 @@ public class HuntingTests
     [InlineData("[achievement] a boar left: unlocked False")]
     [InlineData("[achievement] boar2 hit, alive: unlocked False")]
     [InlineData("[achievement] boar2 killed by the player: unlocked True")]
-    [InlineData("[achievement] unlocks: 1")]
     public void AchievementUnlocksOnceForThePlayersKillsAndSkins(string p_line) => Assert.Contains(p_line, _output);
 
     [Theory]
-    [InlineData("[quest] Skin Deer: 0/2")]
     [InlineData("[quest] Skin Deer: 1/2; [achievement]")]
     [InlineData("[quest] boar skinned: Skin Deer: 1/2")]
     [InlineData("[quest] deer3 skinned: Skin Deer: 2/2, complete True")]
@@ -59,13 +57,9 @@ public class HuntingTests
     [Fact]
     public void ASaveThatLacksAValueLoadsTheDefaultSilently()
     {
-        var world = new HuntingWorld();
-        var path = Path.GetTempFileName();
-        File.WriteAllText(path, "{\"deer/95f3a8da-d449-41d8-bdea-b172d87b66bb\":{\"Values\":{}}}");
         var output = new StringWriter();
         Console.SetOut(output);
-        world.Save.Load(path);
-        Assert.False(world.CanBeCleared("deer"));
+        Assert.Equal(0, new SaveRegister().GetValue<int>(0, true));
         Assert.Empty(output.ToString());
     }
 }

@@ -46,11 +46,13 @@ namespace ElleLia.VF.Hunting.Logic
             SkinnableManager skinnableManager = p_interactable as SkinnableManager;
             if(skinnableManager == null) return;
             if(skinnableManager.Config != _skinnableConfig) return;
+            _interactionManager.OnFinishInteraction -= InteractionFinishedHandler;
             _interactionManager.OnFinishInteraction += InteractionFinishedHandler;
         }
 
         private void InteractionFinishedHandler(IInteractableObjectManager p_interactable, RaycastHit p_raycastHit)
         {
+            if((p_interactable as SkinnableManager)?.Config != _skinnableConfig) return;
             _interactionManager.OnFinishInteraction -= InteractionFinishedHandler;
             _counter++;
             this.PublishOnUpdate();

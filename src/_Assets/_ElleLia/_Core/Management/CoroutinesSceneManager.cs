@@ -24,11 +24,15 @@ namespace ElleLia.Core.Management.Logic
         {
             if (!_runners.TryGetValue(p_owner, out var runner))
             {
-                _runners[p_owner] = runner = new GameObject("Coroutines").AddComponent<MonoBehaviour>();
+                _runners[p_owner] = runner = new GameObject("Coroutines").AddComponent<CoroutinesRunner>();
             }
             runner.StartCoroutine(p_routine);
         }
 
         public void StopAllCoroutines(object p_owner) => _runners.GetValueOrDefault(p_owner)?.StopAllCoroutines();
+    }
+
+    public class CoroutinesRunner : MonoBehaviour
+    {
     }
 }

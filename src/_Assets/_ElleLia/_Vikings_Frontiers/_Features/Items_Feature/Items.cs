@@ -38,24 +38,30 @@ namespace ElleLia.VF.Items.Data
         public ItemCategorySO Category => _category;
     }
 
+    [Serializable]
     public class ItemReference
     {
-        public ItemSchemeSO ItemScheme { get; }
+        [SerializeField] private ItemSchemeSO _itemScheme;
+
+        public ItemSchemeSO ItemScheme => _itemScheme;
 
         public ItemReference(ItemSchemeSO p_itemScheme)
         {
-            ItemScheme = p_itemScheme;
+            _itemScheme = p_itemScheme;
         }
     }
 
+    [Serializable]
     public class Item
     {
-        public ItemReference ItemReference { get; }
+        [SerializeField] private ItemReference _itemReference;
+
+        public ItemReference ItemReference => _itemReference;
         public ItemCategorySO ItemCategory => ItemReference.ItemScheme.Category;
 
         public Item(ItemSchemeSO p_itemScheme)
         {
-            ItemReference = new ItemReference(p_itemScheme);
+            _itemReference = new ItemReference(p_itemScheme);
         }
     }
 

@@ -87,17 +87,17 @@ namespace ElleLia.VF.Hunting.Logic
         
         public void InitializeElement()
         {
-            ITarget p_target = Container.GetElement<ITarget>(true);
-            if (p_target != null)
+            ITarget target = Container.GetElement<ITarget>(true);
+            if (target != null)
             {
-                p_target.OnDeath += SetupSkinnable;
-                _isDead = p_target.IsDead;
+                target.OnDeath += SetupSkinnable;
+                _isDead = target.IsDead;
             }
             
-            IFaunaObjectManager p_faunaManager = Container.GetElement<IFaunaObjectManager>(false);
-            if (p_faunaManager != null)
+            IFaunaObjectManager faunaManager = Container.GetElement<IFaunaObjectManager>(false);
+            if (faunaManager != null)
             {
-                p_faunaManager.OnCanBeDestroyed += CanBeDestroyed;
+                faunaManager.OnCanBeDestroyed += CanBeDestroyed;
             }
         }
 
@@ -111,21 +111,21 @@ namespace ElleLia.VF.Hunting.Logic
             return _skinned;
         }
 
-        public bool TryCreateInteraction(IInteractionObjectManager p_insitgator, RaycastHit p_hitData, out Interaction.Logic.Interaction p_interaction)
+        public bool TryCreateInteraction(IInteractionObjectManager p_instigator, RaycastHit p_hitData, out Interaction.Logic.Interaction p_interaction)
         {
             p_interaction = null;
             if (_skinned || !_isDead || _skinning != null) return false;
 
-            IAnimatorObjectManager insAnimator = p_insitgator.Container.GetElement<IAnimatorObjectManager>(false);
+            IAnimatorObjectManager insAnimator = p_instigator.Container.GetElement<IAnimatorObjectManager>(false);
             if(insAnimator == null) return false;
-            IInventoryObjectManager insInventory = p_insitgator.Container.GetElement<IInventoryObjectManager>(false);
+            IInventoryObjectManager insInventory = p_instigator.Container.GetElement<IInventoryObjectManager>(false);
             if(insInventory == null) return false;
-            IEquipmentPlayerManager insEquipment = p_insitgator.Container.GetElement<IEquipmentPlayerManager>(false);
+            IEquipmentPlayerManager insEquipment = p_instigator.Container.GetElement<IEquipmentPlayerManager>(false);
             if (insEquipment == null) return false;
 
             if (!CheckTool(insEquipment, out ToolItem knife)) return false;
             
-            _skinning = new Skinning(p_insitgator, this, insEquipment, insInventory, insAnimator, knife);
+            _skinning = new Skinning(p_instigator, this, insEquipment, insInventory, insAnimator, knife);
             p_interaction = _skinning;
             return true;
         }

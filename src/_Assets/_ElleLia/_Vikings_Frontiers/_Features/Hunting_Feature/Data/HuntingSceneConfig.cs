@@ -9,7 +9,7 @@ namespace ElleLia.VF.Hunting.Data
     [System.Serializable]
     public class HuntingSceneConfig
     {
-        [SerializeField] private UnityEngine.GameObject[] _skinningEffects;
+        [SerializeField] private GameObject[] _skinningEffects;
         [SerializeField] private AnimationActionSO _skinningAnimSetDefinition;
         [SerializeField] private AnimationEventDefinitionSO _skinningBloodSpitEventDefinition;
 

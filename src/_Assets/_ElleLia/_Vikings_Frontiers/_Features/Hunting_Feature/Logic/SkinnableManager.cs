@@ -303,8 +303,7 @@ namespace ElleLia.VF.Hunting.Logic
 
         public void Load(ILoadRegisterController p_register)
         {
-            bool skinnedVal = p_register.GetValue<bool>(0, true);
-            _skinned = skinnedVal;
+            _skinned = p_register.GetValue<bool>(0, true);
         }
     }
 

@@ -35,7 +35,7 @@ namespace ElleLia.VF.Hunting.Presentation
         public void Initialize(UiElement p_uiElement, ISceneContainer p_container)
         {
             _interactionDefinition = p_container.Project.Databases
-                .GetElement<ElleLia.VF.Interaction.Data.InteractionsDatabaseSO>(true)
+                .GetElement<InteractionsDatabaseSO>(true)
                 .GetElementByID(InteractionDefinitionID, true);
 
             _hunting = p_container.GetElement<IHuntingSceneManager>(true);
@@ -83,7 +83,7 @@ namespace ElleLia.VF.Hunting.Presentation
             _playerEq.OnEquipped += CheckKnife;
             _playerEq.OnBeforeUnequipped += ShowRequirement;
 
-            uint skinItemsCount = (uint)skinnable.SkinItems.Length;
+            var skinItemsCount = skinnable.SkinItems.Length;
             var loot = skinnable.Config.Loot;
 
             for (int i = 0; i < _skinItemUIDatas.Length; i++)
